@@ -72,7 +72,7 @@ public class InAppManager : MonoBehaviour
 
 		if(GameManager.Instance.isInAppInitialized==true)
 		{
-			SetProductCost();
+			Instance.SetProductCost();
 		}
 	}
 

@@ -1,0 +1,6 @@
+public enum ECurrencyType
+{
+	CURRENCY_TYPE_GOLDCOIN = 0,
+	CURRENCY_TYPE_CANDY,
+	CURRENCY_TYPE_OTHER
+}

@@ -1,0 +1,5 @@
+public enum EFade
+{
+	FADE_START = 0,
+	FADE_STOP
+}

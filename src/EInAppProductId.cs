@@ -1,0 +1,7 @@
+public enum EInAppProductId
+{
+	INAPP_GOLDCOIN = 0,
+	INAPP_CANDY,
+	INAPP_NOADS,
+	INAPP_UNLOCKALLGUNS
+}

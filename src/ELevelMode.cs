@@ -1,0 +1,6 @@
+public enum ELevelMode
+{
+	LEVEL_MODE_KILLALL = 0,
+	LEVEL_MODE_SURVIVAL,
+	LEVEL_MODE_BOSSFIGHT
+}

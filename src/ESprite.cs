@@ -1,0 +1,5 @@
+public enum ESprite
+{
+	SOUND_MUSIC = 0,
+	SOUND_SFX
+}
