@@ -80,11 +80,6 @@ public static class Scenes
 		return true;
 	}
 
-	public static T Live<T> () where T : class
-	{
-		return Engine.objects.Select (_o => _o.GetComponent<T> ()).FirstOrDefault (_c => _c != null);
-	}
-
 	static IEnumerable<Button> Buttons ()
 	{
 		return Engine.objects.Where (_o => _o.activeInHierarchy).Select (_o => _o.GetComponent<Button> ()).Where (_b => _b != null);

@@ -303,7 +303,7 @@ namespace UnityEngine
 				_b.started = true;
 				Send (_b, "Start");
 			}
-			foreach (MonoBehaviour _b in Behaviours ().Where (_b => _b.gameObject.activeInHierarchy && !_b.destroyed)) {
+			foreach (MonoBehaviour _b in Behaviours ().Where (_b => _b.gameObject.activeInHierarchy)) {
 				Send (_b, "Update");
 			}
 			routines.RemoveAll (_r => _r.owner == null);
