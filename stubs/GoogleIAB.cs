@@ -45,7 +45,8 @@ public class GoogleIAB
 	{
 		agent.StartCoroutine (GoogleIABAgent.Answer (() => {
 			GoogleIABAgent.OnBillingSupported?.Invoke (true, "billing supported");
-			foreach (string[] _product in listing.Where (_p => _consumableIds.Concat (_nonConsumableIds).Contains (_p [0]))) {
+			HashSet<string> _registered = new HashSet<string> (_consumableIds.Concat (_nonConsumableIds));
+			foreach (string[] _product in listing.Where (_p => _registered.Contains (_p [0]))) {
 				items [_product [0]] = new GoogleIABItem { currency = _product [1], price = _product [2] };
 			}
 			GoogleIABAgent.OnItemDataReady?.Invoke ();

@@ -123,8 +123,9 @@ namespace UnityEngine
 
 		public void RotateAround (Vector3 _point, Vector3 _axis, float _angle)
 		{
-			position = _point + Rotate (position - _point, _axis.normalized, _angle);
-			forward = Rotate (forward, _axis.normalized, _angle);
+			Vector3 _unitAxis = _axis.normalized;
+			position = _point + Rotate (position - _point, _unitAxis, _angle);
+			forward = Rotate (forward, _unitAxis, _angle);
 		}
 
 		// Rodrigues' rotation of _v round the unit axis _k by _angle degrees.
@@ -171,7 +172,6 @@ namespace UnityEngine
 		public static Vector3 operator * (Vector3 _a, float _f) { return new Vector3 (_a.x * _f, _a.y * _f, _a.z * _f); }
 		public static float Dot (Vector3 _a, Vector3 _b) { return _a.x * _b.x + _a.y * _b.y + _a.z * _b.z; }
 		public static Vector3 Cross (Vector3 _a, Vector3 _b) { return new Vector3 (_a.y * _b.z - _a.z * _b.y, _a.z * _b.x - _a.x * _b.z, _a.x * _b.y - _a.y * _b.x); }
-		public override string ToString () { return "(" + x.ToString ("0.0") + ", " + y.ToString ("0.0") + ", " + z.ToString ("0.0") + ")"; }
 	}
 
 	public struct Color
