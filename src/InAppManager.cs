@@ -169,7 +169,6 @@ public class InAppManager : MonoBehaviour
 
 					GoogleIAB.Instance().Purchase(InAppAsset.InAppList[productBoughtId].purchaseId);
 
-					InAppBase obj = InAppAsset.InAppList[productBoughtId];
 					InAppControllerRef.SetSpinner(true);
 				}
 				else
