@@ -19,7 +19,6 @@ public class BoogeymanDialogue : MonoBehaviour {
 	}
 	
 	void SetDialogue(int _index){
-		string text = dialogues [_index];
-		textPop.text = text;
+		textPop.text = dialogues [_index];
 	}
 }
