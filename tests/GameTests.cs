@@ -48,7 +48,7 @@ public class GameTests
 		return GameManager.Instance.LevelManagerRef.GetAllLevelInfo ();
 	}
 
-	// J1 to J6: start and store
+	// Start and store
 
 	[Fact]
 	public void FirstLaunchSetsNewGameAndTapPromptLeadsToMenu ()
@@ -156,7 +156,7 @@ public class GameTests
 		}
 	}
 
-	// J7 to J13, J17, J18: menu
+	// Menu
 
 	[Fact]
 	public void MenuStartsMusicShowsTotalsAndMovesTheArrowToANewPoint ()
@@ -290,7 +290,7 @@ public class GameTests
 		Assert.Equal (1f, Vector3.Dot (_camera.forward, (_target.position - _after).normalized), 3);
 	}
 
-	// J14 to J16: map
+	// Map
 
 	[Theory, InlineData (0, 0), InlineData (1, 1), InlineData (2, 2), InlineData (4, 3)]
 	public void MapShowsMissionsByDream (int _dream, int _count)
